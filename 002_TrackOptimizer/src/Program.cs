@@ -1,8 +1,6 @@
 using System;
 using Microsoft.SPOT;
 using Microsoft.SPOT.Presentation;
-using Microsoft.SPOT.Presentation.Controls;
-using Gadgeteer.Interfaces;
 using Gadgeteer.Modules.GHIElectronics;
 using System.Threading;
 using System.IO;

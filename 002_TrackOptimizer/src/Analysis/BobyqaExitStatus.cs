@@ -2,7 +2,6 @@ using Microsoft.SPOT;
 using Microsoft.SPOT.Hardware;
 using Microsoft.SPOT.IO;
 using Gadgeteer;
-using Gadgeteer.SocketInterfaces;
 using Gadgeteer.Modules.GHIElectronics;
 
 namespace TrackOptimizer.Analysis
