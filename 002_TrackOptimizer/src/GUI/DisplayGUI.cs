@@ -236,10 +236,9 @@ namespace TrackOptimizer.GUI
 				_filesDataGrid.Invalidate();
 			}
 
-			// The pre-increment moves the selection before the tap handler runs. The handler keeps
-			// the new index only if that row has data; otherwise SelectedIndex stays incremented
-			// anyway.
-			files_TapCellEvent(null, new TapCellEventArgs(0, ++_filesDataGrid.SelectedIndex));
+			// The tap handler selects the next row only if that row has data; past the last row
+			// the selection stays where it is.
+			files_TapCellEvent(null, new TapCellEventArgs(0, _filesDataGrid.SelectedIndex + 1));
 		}
 
 		// событие - клик по кнопке запуска анализа
@@ -394,8 +393,8 @@ namespace TrackOptimizer.GUI
 					);
 			}
 
-			((TextBlock) _windows[(int) TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("unitY")).Text = "Lon[o]";
-			((TextBlock) _windows[(int) TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("unitX")).Text = "Lat[o]";
+			((TextBlock) _windows[(int) TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("unitY")).Text = "Lat[o]";
+			((TextBlock) _windows[(int) TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("unitX")).Text = "Lon[o]";
 			((TextBlock)_windows[(int)TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("minValY")).Text = "";
 			((TextBlock)_windows[(int)TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("maxValY")).Text = "";
 
