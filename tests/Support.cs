@@ -22,18 +22,21 @@ namespace Tests
 
         /// <summary>
         /// A ride of the given rows, one a second at 36 km/h: east, then a right-angle turn north,
-        /// over a hill; extra lines go after the header.
+        /// over a hill; extra lines go after the tenth row.
         /// </summary>
         public static string WriteLog(string folder, string name, int rows, params string[] extra)
         {
             StringBuilder text = new StringBuilder(TrackOptimizer.Constants.FILE_HEADER);
-            foreach (string line in extra)
-            {
-                text.Append(line + "\r\n");
-            }
             double lat = 60.0, lon = 24.0;
             for (int i = 0; i < rows; i++)
             {
+                if (i == 10)
+                {
+                    foreach (string line in extra)
+                    {
+                        text.Append(line + "\r\n");
+                    }
+                }
                 if (i < rows / 2) lon += 0.00018; else lat += 0.00009;
                 double alt = 20 + 30 * Math.Sin(Math.PI * i / (rows - 1));
                 text.Append(string.Format(CultureInfo.InvariantCulture,
