@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Gadgeteer;
 using Gadgeteer.Modules;
 using Gadgeteer.Modules.GHIElectronics;
@@ -12,22 +11,6 @@ namespace Tests
     /// <summary>G400HDR's jobs, called as the Gadgeteer host calls them.</summary>
     public class G400HDRTests
     {
-        static string Printed(Action action)
-        {
-            TextWriter output = Console.Out;
-            StringWriter printed = new StringWriter();
-            Console.SetOut(printed);
-            try
-            {
-                action();
-            }
-            finally
-            {
-                Console.SetOut(output);
-            }
-            return printed.ToString();
-        }
-
         [Fact]
         public void SocketsCarryTheBoardsPinsTypesAndChannels()
         {
@@ -58,7 +41,7 @@ namespace Tests
             Socket six = Socket.GetSocket(6, true, null, null);
             int written = -1, read = -1;
             bool answered = true;
-            string printed = Printed(() => answered = six.NativeI2CWriteRead(six, Socket.Pin.Eight, Socket.Pin.Nine, 0x50, new byte[] { 0 }, 0, 1, new byte[2], 0, 2, out written, out read));
+            string printed = Output.Printed(() => answered = six.NativeI2CWriteRead(six, Socket.Pin.Eight, Socket.Pin.Nine, 0x50, new byte[] { 0 }, 0, 1, new byte[2], 0, 2, out written, out read));
             Assert.Contains("scl pin 23, sda pin 21, 100 kHz, address 80", printed);
             Assert.False(answered);
             Assert.Equal(0, written);
@@ -81,7 +64,7 @@ namespace Tests
         public void DebugLedDrivesPin99()
         {
             G400HDR board = new G400HDR();
-            Assert.Equal("Pin 99: high\nPin 99: low\n", Printed(() => { board.SetDebugLED(true); board.SetDebugLED(false); }));
+            Assert.Equal("Pin 99: high\nPin 99: low\n", Output.Printed(() => { board.SetDebugLED(true); board.SetDebugLED(false); }));
         }
 
         [Fact]

@@ -174,21 +174,11 @@ namespace Tests
             Press(4);
             Press(24);
             processing.Run();
-            TextWriter output = Console.Out;
-            StringWriter screen = new StringWriter();
-            Console.SetOut(screen);
-            try
-            {
-                gui.GraphWindow();
-            }
-            finally
-            {
-                Console.SetOut(output);
-            }
+            string screen = Output.Printed(gui.GraphWindow);
 
             Assert.Equal("graph_window", Glide.MainWindow.Name);
             int pairs = ((ArrayList)processing.Results["simplified"]).Count - 1;
-            Assert.Contains("Canvas  " + pairs + " lines: ", screen.ToString());
+            Assert.Contains("Canvas  " + pairs + " lines: ", screen);
             Assert.Equal("Lat[o]", Child<TextBlock>("unitY").Text);
             Assert.Equal("Lon[o]", Child<TextBlock>("unitX").Text);
 

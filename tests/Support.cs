@@ -48,4 +48,24 @@ namespace Tests
             return path;
         }
     }
+
+    static class Output
+    {
+        /// <summary>What the action prints to standard output, the board's screen.</summary>
+        public static string Printed(Action action)
+        {
+            TextWriter output = Console.Out;
+            StringWriter printed = new StringWriter();
+            Console.SetOut(printed);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetOut(output);
+            }
+            return printed.ToString();
+        }
+    }
 }
