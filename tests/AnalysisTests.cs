@@ -66,11 +66,18 @@ namespace Tests
         }
 
         [Fact]
-        public void MovingAverageSmoothsOnlyTracksAsLongAsItsWindow()
+        public void MovingAverageSmoothsOnlyTracksLongEnoughForBothWindows()
         {
             ArrayList shortTrack = Track(39, i => 0, i => i * Step, i => i);
             AnalysisIdentGPS.MovingAverage(shortTrack);
             Assert.Equal(38, ((SensorsData)shortTrack[38]).gps.Altitude);
+
+            ArrayList middleTrack = Track(60, i => 0, i => i * Step, i => i);
+            AnalysisIdentGPS.MovingAverage(middleTrack);
+            for (int i = 0; i < middleTrack.Count; i++)
+            {
+                Assert.Equal(i, ((SensorsData)middleTrack[i]).gps.Altitude);
+            }
 
             ArrayList track = Track(100, i => 0, i => i * Step, i => i);
             AnalysisIdentGPS.MovingAverage(track);

@@ -179,8 +179,8 @@ namespace TrackOptimizer.Analysis
         */
         public static void MovingAverage(ArrayList points)
         {
-            // Tracks shorter than the window are left unsmoothed.
-            if (points.Count < Constants.MOVING_AVERAGE_PARAM)
+            // Tracks too short for both windows (fewer than 2 * MOVING_AVERAGE_PARAM - 1 points) are left unsmoothed.
+            if (points.Count < 2 * Constants.MOVING_AVERAGE_PARAM - 1)
                 return;
 
             // Start of the array
