@@ -117,6 +117,11 @@ namespace Tests
 
             ArrayList turn = Track(3, i => Math.Max(0, i - 1) * Step, i => Math.Min(i, 1) * Step, i => 0);
             Assert.Equal(90, ((LineSegment)AnalysisIdentGPS.SegmentIdentification(turn)[1]).TrajectoryAngle);
+
+            ArrayList quick = Track(2, i => 0, i => i * Step, i => 0);
+            ((SensorsData)quick[1]).gps.TimeUTC = ((SensorsData)quick[0]).gps.TimeUTC.AddMilliseconds(500);
+            LineSegment halfSecond = (LineSegment)AnalysisIdentGPS.SegmentIdentification(quick)[0];
+            Assert.Equal((int)(halfSecond.Length * 1000 / 0.5 * 3.6), halfSecond.Velocity);
         }
 
         [Fact]

@@ -316,10 +316,10 @@ namespace TrackOptimizer.Analysis
                 firstSegment.Length = len;
 
                 var timediff = current.gps.TimeUTC.Subtract(previous.gps.TimeUTC);
-                // Days and milliseconds of the time difference are ignored. A zero-second gap
-                // makes this divide by zero in double arithmetic. Example: 0.1 km in 10 s gives
+                // Days of the time difference are ignored; milliseconds count, so points less
+                // than a second apart still give a finite speed. Example: 0.1 km in 10 s gives
                 // 100 m / 10 s * 3.6 = 36 km/h.
-                firstSegment.Velocity = (int)( (len * 1000) / (timediff.Seconds + timediff.Minutes * 60 + timediff.Hours * 3600) * 3.6 );
+                firstSegment.Velocity = (int)( (len * 1000) / (timediff.Seconds + timediff.Minutes * 60 + timediff.Hours * 3600 + timediff.Milliseconds / 1000.0) * 3.6 );
 
                 // Elevation and rate calculation
                 double rate = ( (current.gps.Altitude - previous.gps.Altitude) / (len * 1000) ) * 100.0;
