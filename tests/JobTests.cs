@@ -62,6 +62,8 @@ namespace Tests
             sd.MountCard();
             Assert.Equal(Path.GetFullPath(card), sd.RootDirectory);
             sd.UnmountCard();
+            sd.MountCard();
+            sd.UnmountCard();
             sd.Dispose();
 
             Environment.SetEnvironmentVariable("SDCARD", Path.Combine(card, "missing"));

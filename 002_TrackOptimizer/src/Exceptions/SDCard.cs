@@ -45,16 +45,17 @@ namespace TrackOptimizer
             {
                 throw new Exceptions.SDCardException("SD card not detected");
             }
-            // The handlers are never removed, so they keep this instance reachable for as long as
-            // the static RemovableMedia events live.
+            // Dispose removes the handlers, so a disposed wrapper no longer handles the events.
             RemovableMedia.Insert += RemovableMedia_Insert;
             RemovableMedia.Eject += RemovableMedia_Eject;
         }
         void RemovableMedia_Eject(object sender, MediaEventArgs e)
         {
-            // Disposes the device on eject; later calls to MountCard, UnmountCard or Dispose act
-            // on the disposed device.
-            _device.Dispose();
+            // Releases the device on eject; MountCard opens it again once the card is back, and
+            // UnmountCard fails, which tells its caller that the card was ejected.
+            if (_device != null)
+                _device.Dispose();
+            _device = null;
         }
         void RemovableMedia_Insert(object sender, MediaEventArgs e)
         {
@@ -75,6 +76,8 @@ namespace TrackOptimizer
         {
             try
             {
+                if (_device == null)
+                    _device = new PersistentStorage("SD");
                 _device.MountFileSystem();
             }
             catch
@@ -94,7 +97,10 @@ namespace TrackOptimizer
         /// </summary>
         public void Dispose()
         {
-            _device.Dispose();
+            RemovableMedia.Insert -= RemovableMedia_Insert;
+            RemovableMedia.Eject -= RemovableMedia_Eject;
+            if (_device != null)
+                _device.Dispose();
         }
     }
 }
