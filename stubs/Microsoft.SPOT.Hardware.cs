@@ -65,10 +65,13 @@ namespace Microsoft.SPOT.Hardware
         }
     }
 
-    /// <summary>An input pin with a button on it; pressing the button raises OnInterrupt.</summary>
+    /// <summary>
+    /// An input pin with a button on it; pressing the button raises OnInterrupt. As on the board,
+    /// the pin holds its port weakly: once the program keeps no reference, the port is collected.
+    /// </summary>
     public class InterruptPort
     {
-        static readonly List<InterruptPort> ports = new List<InterruptPort>();
+        static readonly List<WeakReference<InterruptPort>> ports = new List<WeakReference<InterruptPort>>();
         readonly Cpu.Pin _pin;
 
         public InterruptPort(Cpu.Pin portId, bool glitchFilter, Port.ResistorMode resistor, Port.InterruptMode interrupt)
@@ -76,7 +79,7 @@ namespace Microsoft.SPOT.Hardware
             _pin = portId;
             lock (ports)
             {
-                ports.Add(this);
+                ports.Add(new WeakReference<InterruptPort>(this));
             }
         }
 
@@ -85,10 +88,17 @@ namespace Microsoft.SPOT.Hardware
         /// <summary>Presses the button on the pin: every port made on it raises OnInterrupt.</summary>
         internal static bool Press(Cpu.Pin pin)
         {
-            InterruptPort[] onPin;
+            List<InterruptPort> onPin = new List<InterruptPort>();
             lock (ports)
             {
-                onPin = ports.FindAll(p => p._pin == pin).ToArray();
+                foreach (WeakReference<InterruptPort> reference in ports)
+                {
+                    InterruptPort port;
+                    if (reference.TryGetTarget(out port) && port._pin == pin)
+                    {
+                        onPin.Add(port);
+                    }
+                }
             }
             foreach (InterruptPort port in onPin)
             {
@@ -98,7 +108,7 @@ namespace Microsoft.SPOT.Hardware
                     handler((uint)pin, 1, DateTime.Now);
                 }
             }
-            return onPin.Length > 0;
+            return onPin.Count > 0;
         }
     }
 

@@ -77,6 +77,8 @@ namespace Tests
             DisplayGUI gui = new DisplayGUI();
             gui.MenuWindow();
             Assert.Equal(-1, gui.Mode);
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             Press(24);
             Assert.Equal(2, gui.Mode);
 

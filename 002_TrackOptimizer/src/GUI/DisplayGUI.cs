@@ -20,6 +20,8 @@ namespace TrackOptimizer.GUI
 		private GHI.Glide.UI.DataGrid _filesDataGrid;
 		private Timer _displayUpdate;
 		private TrackOptimizer.Analysis.Processing _processing;
+		// The buttons' ports are kept here: an unreferenced port is collected and its button goes dead.
+		private InterruptPort _ldr0Button, _ldr1Button;
 
 		private Window[] _windows = new Window[4];
 
@@ -45,13 +47,13 @@ namespace TrackOptimizer.GUI
 			_mode = -1;
 
 			// инициализация внешних прерываний
-			InterruptPort ldr0Button = new InterruptPort((Cpu.Pin)24, true, Port.ResistorMode.PullUp, Port.InterruptMode.InterruptEdgeHigh);
+			_ldr0Button = new InterruptPort((Cpu.Pin)24, true, Port.ResistorMode.PullUp, Port.InterruptMode.InterruptEdgeHigh);
 
-			ldr0Button.OnInterrupt += LDR0Button_OnInterrupt;
+			_ldr0Button.OnInterrupt += LDR0Button_OnInterrupt;
 
-			InterruptPort ldr1Button = new InterruptPort((Cpu.Pin)4, true, Port.ResistorMode.PullUp, Port.InterruptMode.InterruptEdgeHigh);
+			_ldr1Button = new InterruptPort((Cpu.Pin)4, true, Port.ResistorMode.PullUp, Port.InterruptMode.InterruptEdgeHigh);
 
-			ldr1Button.OnInterrupt += LDR1Button_OnInterrupt;
+			_ldr1Button.OnInterrupt += LDR1Button_OnInterrupt;
 		}
 
 		void LDR0Button_OnInterrupt(uint data1, uint data2, DateTime time)
