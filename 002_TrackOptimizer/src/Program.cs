@@ -137,6 +137,10 @@ namespace TrackOptimizer
                 }
                 catch (Exception e)
                 {
+                    // A failed attempt releases its card before the next attempt makes a new one.
+                    if (sd != null)
+                        sd.Dispose();
+                    sd = null;
                     // The exception text goes in the first argument and the prompt in the second,
                     // so the user sees both the cause and what to do.
                     gui.OkDialog(e.Message, "Please insert storage.");
