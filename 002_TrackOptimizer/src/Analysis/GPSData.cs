@@ -138,14 +138,15 @@ namespace TrackOptimizer.Analysis
         {
             // rounding value to resolve bugs based on accuracy
             double v = System.Math.Round(value * 3600);
-            // Only the degrees keep the sign: -10.5 gives -10° 30' 0", while the minutes and
-            // seconds come from the absolute remainder.
-            int deg = (int)(v / 3600);
+            // The sign goes in front and the parts come from the absolute value: -10.5 gives
+            // -10° 30' 0", and -0.5 gives -0° 30' 0".
+            string sign = v < 0 ? "-" : "";
+            int deg = (int)System.Math.Abs(v / 3600);
             v = System.Math.Abs(v % 3600);
             int minu = (int)(v / 60);
             v %= 60;
 
-            return deg + "° " + minu + "' " + v + "\"";
+            return sign + deg + "° " + minu + "' " + v + "\"";
         }
 
     }
