@@ -24,6 +24,7 @@ namespace TrackOptimizer.GUI
 		private InterruptPort _ldr0Button, _ldr1Button;
 
 		private Window[] _windows = new Window[4];
+		private static readonly string[] GraphButtons = { "btn_trajectory", "btn_elevation", "btn_accelerator", "btn_speed", "btn_consumption" };
 
 		public int Mode
 		{
@@ -275,6 +276,15 @@ namespace TrackOptimizer.GUI
 			}
 		}
 
+		// A tapped graph button becomes the disabled one that marks the graph on screen, as the
+		// hardware buttons expect.
+		private void graphButton_TapEvent(object sender)
+		{
+			foreach (string name in GraphButtons)
+				_windows[(int)TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName(name).Enabled = true;
+			((Button)sender).Enabled = false;
+		}
+
 		// событие - клик по кнопке выбора графика высоты
 		private void graphElev_TapEvent(object sender)
 		{
@@ -307,13 +317,14 @@ namespace TrackOptimizer.GUI
 				}
 			}
 
-			// Both scales divide by the data range. A track with a single point, or with no
-			// altitude change, gives a range of 0 and therefore infinite or undefined pixel
-			// offsets.
+			// Both scales divide by the data range. A track with a single point gives a range of 0
+			// and therefore infinite or undefined pixel offsets; a track with no altitude change
+			// is drawn flat along the top edge, as the other graphs do with a tiny offset.
 			double XScale = (MaxTrackDistance - MinTrackDistance) /
 			                _windows[(int) TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("grid").Width;
 			double YScale = (MaxElevation - MinElevation) /
 			                _windows[(int) TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("grid").Height;
+			YScale += 0.000001;
 			int xOrigin =
 				_windows[(int) TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("grid").X;
 			int yOrigin =
@@ -658,6 +669,8 @@ namespace TrackOptimizer.GUI
 			((Image)_windows[(int)TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("grid")).Bitmap =
 				Resources.GetBitmap(Resources.BitmapResources.grid);
 
+			foreach (string name in GraphButtons)
+				((Button)_windows[(int)TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName(name)).TapEvent += graphButton_TapEvent;
 			((Button)_windows[(int)TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("btn_trajectory")).TapEvent += graphTraj_TapEvent;
 			((Button)_windows[(int)TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("btn_elevation")).TapEvent += graphElev_TapEvent;
 			((Button)_windows[(int)TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("btn_accelerator")).TapEvent += graphAccel_TapEvent;
