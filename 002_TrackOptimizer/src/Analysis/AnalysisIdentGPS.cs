@@ -249,14 +249,12 @@ namespace TrackOptimizer.Analysis
         */
         public static double GPSCoordsDistanceKM(SensorsData previous, SensorsData current)
         {
-            // The Longitude difference goes into dLat and the Latitude difference into dLon; the
-            // haversine below uses them under these names.
-            double dLat = (current.gps.Longitude - previous.gps.Longitude) * Constants.DEGREES_TO_RAD;
-            double dLon = (current.gps.Latitude - previous.gps.Latitude) * Constants.DEGREES_TO_RAD;
+            double dLon = (current.gps.Longitude - previous.gps.Longitude) * Constants.DEGREES_TO_RAD;
+            double dLat = (current.gps.Latitude - previous.gps.Latitude) * Constants.DEGREES_TO_RAD;
 
-            double a = Math.Pow(Math.Sin(dLon / 2), 2) +
+            double a = Math.Pow(Math.Sin(dLat / 2), 2) +
                     Math.Cos(previous.gps.Latitude * Constants.DEGREES_TO_RAD) * Math.Cos(current.gps.Latitude * Constants.DEGREES_TO_RAD) *
-                    Math.Pow(Math.Sin(dLat / 2), 2);
+                    Math.Pow(Math.Sin(dLon / 2), 2);
             double c = 2 * Math.Atan2(Math.Sqrt(a), Math.Sqrt(1 - a));
             // Returns km, so 0.05 means 50 m.
             return 6367 * c; // 6367 Km is the approximate radius of the Earth
