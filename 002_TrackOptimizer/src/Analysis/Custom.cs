@@ -30,8 +30,8 @@ namespace TrackOptimizer.Analysis
             _consumption = caller.Consumption;
             // Scratch buffers sized to the 200 simulation steps; Acc writes the required speed and
             // elevation rate per step here.
-            _optimSpeed = new int[200];
-            _betas = new double[200];
+            _optimSpeed = new int[Constants.VECTOR_LENGTH];
+            _betas = new double[Constants.VECTOR_LENGTH];
 
             // Minimization may replace the arrays with shorter copies, so the caller gets arrays
             // that are no longer the 200-element ones it passed in.
@@ -73,7 +73,7 @@ namespace TrackOptimizer.Analysis
             // 80 passes with a step of 0.01 move each throttle value by at most 0.8 in total.
             for (int j = 0; j < 80; ++j)
             {
-                for (int i = 0; i < 200; ++i)
+                for (int i = 0; i < Constants.VECTOR_LENGTH; ++i)
                 {
                     // A speed within 10 km/h of the required speed leaves the throttle unchanged;
                     // see Difference.
@@ -107,7 +107,7 @@ namespace TrackOptimizer.Analysis
             ArrayList maximas = new ArrayList();
             // Records every step where the elevation rate changes between step i and i+1, not only
             // true maxima.
-            for (int i = 0; i < 199; i++)
+            for (int i = 0; i < Constants.VECTOR_LENGTH - 1; i++)
             {
                 if (_betas[i] != (_betas[i + 1]))
                 {
@@ -131,7 +131,7 @@ namespace TrackOptimizer.Analysis
                 if (_betas[maxVal] > _betas[maxVal + 1])
                 {
                     // descend! brake!
-                    for (int j = maxVal; !(j < ((maxVal - 5 > 0) ? (maxVal - 5) : 0)); --j)
+                    for (int j = maxVal; !(j < ((maxVal - Constants.TIME_OF_PREDICTION > 0) ? (maxVal - Constants.TIME_OF_PREDICTION) : 0)); --j)
                     {
                         _accelerator[j] -= 0.75 * diff;
                         if (_accelerator[j] < 0)
@@ -142,7 +142,7 @@ namespace TrackOptimizer.Analysis
                 {
                     // A rise in beta raises the throttle by only 0.1*diff, so the profile favours
                     // braking before a descent over pushing before a climb.
-                    for (int j = maxVal; !(j < ((maxVal - 5 > 0) ? (maxVal - 5) : 0)); --j)
+                    for (int j = maxVal; !(j < ((maxVal - Constants.TIME_OF_PREDICTION > 0) ? (maxVal - Constants.TIME_OF_PREDICTION) : 0)); --j)
                     {
                         _accelerator[j] += 0.1 * diff;
                         if (_accelerator[j] > 1)
@@ -156,7 +156,7 @@ namespace TrackOptimizer.Analysis
                 maximas.Clear();
                 // The list being iterated is rebuilt from the new simulation, so maximas[i] may
                 // point to a different change than before.
-                for (int j = 0; j < 199; ++j)
+                for (int j = 0; j < Constants.VECTOR_LENGTH - 1; ++j)
                 {
                     if (_betas[j] != (_betas[j + 1]))
                     {
@@ -169,14 +169,14 @@ namespace TrackOptimizer.Analysis
         static void MovingAverageComfort()
         {
             // moving average filtering
-            for (int i = 1; i < 200 - 8; ++i)
+            for (int i = 1; i < Constants.VECTOR_LENGTH - Constants.MOV_AVG_COMFORT; ++i)
             {
                 double avg = 0;
-                for (int j = 0; j < 8; ++j)
+                for (int j = 0; j < Constants.MOV_AVG_COMFORT; ++j)
                 {
                     avg += _accelerator[i + j];
                 }
-                avg /= 8;
+                avg /= Constants.MOV_AVG_COMFORT;
                 _accelerator[i] = avg;
             }
         }
@@ -185,9 +185,9 @@ namespace TrackOptimizer.Analysis
         {
             // Returns -1 when a is at least 10 below b, and 1 when it is at least 10 above. For
             // example (50,62) gives -1 and (50,55) gives 0.
-            if (a + 10 <= b)
+            if (a + Constants.SIGN_DIFFERENCE <= b)
                 return -1; // a should be bigger than b
-            if (a - 10 >= b)
+            if (a - Constants.SIGN_DIFFERENCE >= b)
                 return 1; // a should be lower than b
 
             return 0;
@@ -199,10 +199,10 @@ namespace TrackOptimizer.Analysis
         /// </summary>
         static int Acc()
         {
-            int velocity = 0, consumption = 0;
+            int velocity = Constants.v0, consumption = 0;
             double distance = 0;
 
-            for (int i = 0; i < 200; ++i)
+            for (int i = 0; i < Constants.VECTOR_LENGTH; ++i)
             {
                 // data needed for printing
                 _speed[i] = velocity;
@@ -225,13 +225,13 @@ namespace TrackOptimizer.Analysis
                 for (int s = 0; s < _data.Count; s += 2)
                 {
                     LineSegment seg = (LineSegment)_data[s];
-                    if (distance >= seg.DistanceTraveled - 0.04 &&
+                    if (distance >= seg.DistanceTraveled - Constants.CURVE_LENGTH &&
                         distance <= seg.DistanceTraveled && s > 0)
                     {
                         minspd = ((LineSegment)_data[s - 1]).MinSpeed;
                     }
                     else if (distance >= seg.DistanceTraveled &&
-                        distance <= seg.DistanceTraveled + 0.04 && s < _data.Count - 1)
+                        distance <= seg.DistanceTraveled + Constants.CURVE_LENGTH && s < _data.Count - 1)
                     {
                         minspd = ((LineSegment)_data[s + 1]).MinSpeed;
                     }
@@ -254,17 +254,17 @@ namespace TrackOptimizer.Analysis
                 }
 
                 // find out force and power ( F = beta + v^2 in kN and W in kWs)
-                int velNext = (int)((1) * velocity
-                    - 0.002 * velocity * velocity * System.Math.Sign(velocity)
-                    - 0.1 * beta
-                    + 18 * _accelerator[i]);
+                int velNext = (int)(Constants.k1 * velocity
+                    - Constants.k2 * velocity * velocity * System.Math.Sign(velocity)
+                    - Constants.k3 * beta
+                    + Constants.k4 * _accelerator[i]);
 
                 // Consumption grows with the square of the throttle: at 0.5 one step adds 100.
-                consumption += (int)(400 * _accelerator[i] * _accelerator[i]);
+                consumption += (int)(Constants.a2 * _accelerator[i] * _accelerator[i]);
 
                 velocity = velNext;
             }
-            return 200;
+            return Constants.VECTOR_LENGTH;
         }
     }
 }

@@ -40,9 +40,9 @@ namespace TrackOptimizer.Analysis
         public Optimization(ArrayList data)
         {
             // fill default 50% acceleration for every vector
-            this.Accelerator = new double[200];
-            this.Speed = new int[200];
-            this.Consumption = new int[200];
+            this.Accelerator = new double[Constants.VECTOR_LENGTH];
+            this.Speed = new int[Constants.VECTOR_LENGTH];
+            this.Consumption = new int[Constants.VECTOR_LENGTH];
             FillVector(Accelerator, .5);
             FillVector(Speed, 0);
             FillVector(Consumption, 0);
@@ -59,7 +59,7 @@ namespace TrackOptimizer.Analysis
             // length.
             Custom.FindMin(this, _data);
 
-            int velocity = 0;
+            int velocity = Constants.v0;
             double distance = 0;
             int consumption = 0;
 
@@ -86,13 +86,13 @@ namespace TrackOptimizer.Analysis
                 }
 
                 // calc needed values
-                consumption += (int)(400 * Accelerator[i] * Accelerator[i]);
+                consumption += (int)(Constants.a2 * Accelerator[i] * Accelerator[i]);
 
                 // find out force and power ( F = beta + v^2 in kN and W in kWs)
-                int velNext = (int)((1) * velocity
-                                    - 0.002 * velocity * velocity * System.Math.Sign(velocity)
-                                    - 0.1 * beta
-                                    + 18 * Accelerator[i]);
+                int velNext = (int)(Constants.k1 * velocity
+                                    - Constants.k2 * velocity * velocity * System.Math.Sign(velocity)
+                                    - Constants.k3 * beta
+                                    + Constants.k4 * Accelerator[i]);
 
                 velocity = velNext;
             }
