@@ -79,7 +79,7 @@ namespace TrackOptimizer
             {
                 // Only mode 2 does any work. Every other mode skips processing and still unmounts
                 // the card below.
-                if (gui.Mode == 2)
+                if (gui.Mode == (int)GUI.Mode_t.INIT_ANALYSIS)
                 {
                     // Start processing and sorting log files
                     ProcessLogFile();

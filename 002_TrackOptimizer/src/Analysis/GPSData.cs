@@ -88,7 +88,7 @@ namespace TrackOptimizer.Analysis
         {
             // A string shorter than 23 characters gives DateTime.MinValue. A string of that length
             // or longer is parsed by fixed offsets, so a different layout throws.
-            if (time.Length < ("yyyy-MM-dd HH:mm:ss.fff").Length)
+            if (time.Length < Constants.DATETIME_PATTERN.Length)
             {
                 this.TimeUTC = DateTime.MinValue;
             }

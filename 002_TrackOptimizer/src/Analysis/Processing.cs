@@ -49,13 +49,13 @@ namespace TrackOptimizer.Analysis
         /// <param name="rootDir">Path of root directory.</param>
         public void ListFiles(string rootDir)
         {
-            string[] _files = Directory.GetFiles(Path.Combine(rootDir, "logs"));
+            string[] files = Directory.GetFiles(Path.Combine(rootDir, Constants.DIRECTORY_NAME));
 
-            foreach (string file in _files)
+            foreach (string file in files)
             {
                 // Takes files containing ".csv" but skips the outputs of earlier runs ending in
                 // "_processed.csv", so they are not analysed again.
-                if (file.IndexOf(".csv") > 0 && file.IndexOf("_processed.csv") < 0)
+                if (file.IndexOf(".csv") > 0 && file.IndexOf(Constants.ANALYZED_LOG_APPENDIX) < 0)
                 {
                     Files.Add(file);
                 }
@@ -110,15 +110,15 @@ namespace TrackOptimizer.Analysis
         {
             // The output is written next to the log, using the name up to the first ".csv" with
             // "_processed.csv" added. An existing file with that name is overwritten.
-            StreamWriter sw = new StreamWriter(FilePath.Substring(0, FilePath.IndexOf(".csv")) + "_processed.csv");
+            StreamWriter sw = new StreamWriter(FilePath.Substring(0, FilePath.IndexOf(".csv")) + Constants.ANALYZED_LOG_APPENDIX);
             // "sep=," as the first line tells spreadsheet programs to use a comma as the
             // separator.
-            sw.Write("sep=,\r\n");
+            sw.Write(Constants.PROCESSED_FILE_HEADER);
             sw.Flush();
 
             /// write all simplified points
             sw.Write("\r\n------------------------\r\nSimplified points:\r\n"
-                + "Time,Latitude,Longitude,Altitude,\r\n");
+                + Constants.SIMPL_POINTS_HEADER);
             sw.Flush();
             ArrayList simpl = (ArrayList)Results["simplified"];
             for (int i = 0; i < simpl.Count; ++i)
@@ -130,8 +130,7 @@ namespace TrackOptimizer.Analysis
 
             /// write all segments
             sw.Write("\r\n------------------------\r\nSegments:\r\n"
-                + "Trajectory,Elevation,Length,Distance traveled,Speed,Angle,"
-                + "Elevation rate,Min speed,\r\n");
+                + Constants.LINE_SEGMENT_HEADER);
             sw.Flush();
             ArrayList segments = (ArrayList)Results["segments"];
             for (int i = 0; i < segments.Count; ++i)

@@ -645,7 +645,7 @@ namespace TrackOptimizer.GUI
 
 			// The timer fires immediately and then once a second, on a timer thread rather than
 			// the UI flow. GraphWindow and DisposeTimer must dispose it.
-			_displayUpdate = new Timer(UpdateProcessWindow, null, 0, 1000);
+			_displayUpdate = new Timer(UpdateProcessWindow, null, 0, Constants.DISPLAY_UPDATE_INTERVAL);
 		}
 
 		// событие - загрузить окно с графиками и трэком
