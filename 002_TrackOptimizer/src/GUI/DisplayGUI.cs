@@ -293,10 +293,10 @@ namespace TrackOptimizer.GUI
 			// The "simplified" result is an ArrayList of SensorsData, and it must hold at least
 			// one element because track[0] is read unguarded.
 			ArrayList track = (ArrayList) Processer.Results["simplified"];
-			Analysis.SensorsData @base = (Analysis.SensorsData) track[0];
+			Analysis.SensorsData first = (Analysis.SensorsData) track[0];
 
-			double MaxElevation = @base.gps.Altitude;
-			double MinElevation = @base.gps.Altitude;
+			double MaxElevation = first.gps.Altitude;
+			double MinElevation = first.gps.Altitude;
 			double MaxTrackDistance = 0.0, MinTrackDistance = 0.0;
 			
 			for (int i = 0; i < track.Count; i++)
@@ -363,12 +363,12 @@ namespace TrackOptimizer.GUI
 			_canvas.Clear();
 
 			ArrayList track = (ArrayList)Processer.Results["simplified"];
-			Analysis.SensorsData @base = (Analysis.SensorsData)track[0];
+			Analysis.SensorsData first = (Analysis.SensorsData)track[0];
 			
-			double MaxLatitude = @base.gps.Latitude;
-			double MaxLongitude = @base.gps.Longitude;
-			double MinLongitude = @base.gps.Longitude;
-			double MinLatitude = @base.gps.Latitude;
+			double MaxLatitude = first.gps.Latitude;
+			double MaxLongitude = first.gps.Longitude;
+			double MinLongitude = first.gps.Longitude;
+			double MinLatitude = first.gps.Latitude;
 
 			for (int i = 1; i < track.Count; i++)
 			{
@@ -425,33 +425,27 @@ namespace TrackOptimizer.GUI
 			double[] a = (double[])Processer.Results["accelerator"];
 
 			// extremums of graphic
-			double min = a[0];
-			// YmaxVal and YminVal hold the first and last sample index, 0 and Length-1, not y
-			// values.
-			double YmaxVal = 0.0;
+			double MinValX = 0.0;
 			// The x range runs over sample indices 0..Length-1. For 101 samples and a grid 250 px
 			// wide, xScale is 100 / 250 = 0.4 and sample i lands at i / 0.4 px.
-			double YminVal = a.Length - 1;
-			double MaxValY = min;
-			double MinValY = min;
+			double MaxValX = a.Length - 1;
+			double MinValY = a[0];
+			double MaxValY = a[0];
 
 			for (int i = 1; i < a.Length; i++)
 			{
 				double dot = a[i];
 
-				// After this loop MinValY holds the largest sample and MaxValY the smallest. The y
-				// mapping and the labels below depend on exactly that, so rename both together or
-				// neither.
-				if (dot > MinValY) MinValY = dot;
-				if (dot < MaxValY) MaxValY = dot;
+				if (dot > MaxValY) MaxValY = dot;
+				if (dot < MinValY) MinValY = dot;
 			}
 
-			double xScale = (YminVal - YmaxVal) /
+			double xScale = (MaxValX - MinValX) /
 			                _windows[(int)TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("grid").Width;
-			double yScale = (MinValY - MaxValY) /
+			double yScale = (MaxValY - MinValY) /
 			                _windows[(int) TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("grid").Height;
 			// A tiny offset keeps the divisor above zero when every sample has the same value.
-			// With all samples at 5, the range is 0 and yScale becomes 0.000001, so (MinValY - d)
+			// With all samples at 5, the range is 0 and yScale becomes 0.000001, so (MaxValY - d)
 			// / yScale is 0 and the line lies flat along the top edge of the grid.
 			yScale += 0.000001;
 			int xOrigin =
@@ -468,17 +462,17 @@ namespace TrackOptimizer.GUI
 
 				_canvas.DrawLine(Colors.Red,
 								 1,
-								 xOrigin + (int)((i - YmaxVal) / xScale),
-								 yOrigin + (int)((MinValY - d1) / yScale),
-								 xOrigin + (int)((i + 1 - YmaxVal) / xScale),
-								 yOrigin + (int)((MinValY - d2) / yScale)
+								 xOrigin + (int)((i - MinValX) / xScale),
+								 yOrigin + (int)((MaxValY - d1) / yScale),
+								 xOrigin + (int)((i + 1 - MinValX) / xScale),
+								 yOrigin + (int)((MaxValY - d2) / yScale)
 					);
 			}
 
 			((TextBlock)_windows[(int)TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("unitY")).Text = "alpha";
 			((TextBlock)_windows[(int)TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("unitX")).Text = "t[s]";
-			((TextBlock)_windows[(int)TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("minValY")).Text = MaxValY.ToString("f2");
-			((TextBlock)_windows[(int)TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("maxValY")).Text = MinValY.ToString("f2");
+			((TextBlock)_windows[(int)TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("minValY")).Text = MinValY.ToString("f2");
+			((TextBlock)_windows[(int)TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("maxValY")).Text = MaxValY.ToString("f2");
 
 			_canvas.Render();
 			_windows[(int)TrackOptimizer.GUI.Windows.GRAPH_WINDOW].Invalidate();
@@ -492,23 +486,22 @@ namespace TrackOptimizer.GUI
 			int[] a = (int[])Processer.Results["speed"];
 
 			// extremums of graphic
-			double min = a[0];
-			double YmaxVal = 0.0;
-			double YminVal = a.Length - 1;
-			double MaxValY = min;
-			double MinValY = min;
+			double MinValX = 0.0;
+			double MaxValX = a.Length - 1;
+			double MinValY = a[0];
+			double MaxValY = a[0];
 
 			for (int i = 1; i < a.Length; i++)
 			{
 				double dot = a[i];
 
-				if (dot > MinValY) MinValY = dot;
-				if (dot < MaxValY) MaxValY = dot;
+				if (dot > MaxValY) MaxValY = dot;
+				if (dot < MinValY) MinValY = dot;
 			}
 
-			double xScale = (YminVal - YmaxVal) /
+			double xScale = (MaxValX - MinValX) /
 			                _windows[(int) TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("grid").Width;
-			double yScale = (MinValY - MaxValY) /
+			double yScale = (MaxValY - MinValY) /
 			                _windows[(int) TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("grid").Height;
 			yScale += 0.000001;
 			int xOrigin =
@@ -525,19 +518,19 @@ namespace TrackOptimizer.GUI
 
 				_canvas.DrawLine(Colors.Red,
 								 1,
-								 xOrigin + (int)((i - YmaxVal) / xScale),
-								 yOrigin + (int)((MinValY - d1) / yScale),
-								 xOrigin + (int)((i + 1 - YmaxVal) / xScale),
-								 yOrigin + (int)((MinValY - d2) / yScale)
+								 xOrigin + (int)((i - MinValX) / xScale),
+								 yOrigin + (int)((MaxValY - d1) / yScale),
+								 xOrigin + (int)((i + 1 - MinValX) / xScale),
+								 yOrigin + (int)((MaxValY - d2) / yScale)
 					);
 			}
 
 			((TextBlock) _windows[(int) TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("unitY")).Text =
 				"v[km/h]";
 			((TextBlock) _windows[(int) TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("unitX")).Text = "t[s]";
-			((TextBlock) _windows[(int) TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("minValY")).Text = ((int)MaxValY).ToString();
+			((TextBlock) _windows[(int) TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("minValY")).Text = ((int)MinValY).ToString();
 			((TextBlock) _windows[(int) TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("maxValY")).Text =
-				((int)MinValY).ToString();
+				((int)MaxValY).ToString();
 
 			_canvas.Render();
 			_windows[(int) TrackOptimizer.GUI.Windows.GRAPH_WINDOW].Invalidate();
@@ -551,23 +544,22 @@ namespace TrackOptimizer.GUI
 			int[] a = (int[])Processer.Results["consumption"];
 
 			// extremums of graphic
-			double min = a[0];
-			double YmaxVal = 0.0;
-			double YminVal = a.Length - 1;
-			double MaxValY = min;
-			double MinValY = min;
+			double MinValX = 0.0;
+			double MaxValX = a.Length - 1;
+			double MinValY = a[0];
+			double MaxValY = a[0];
 
 			for (int i = 1; i < a.Length; i++)
 			{
 				double dot = a[i];
 
-				if (dot > MinValY) MinValY = dot;
-				if (dot < MaxValY) MaxValY = dot;
+				if (dot > MaxValY) MaxValY = dot;
+				if (dot < MinValY) MinValY = dot;
 			}
 
-			double xScale = (YminVal - YmaxVal) /
+			double xScale = (MaxValX - MinValX) /
 			                _windows[(int) TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("grid").Width;
-			double yScale = (MinValY - MaxValY) /
+			double yScale = (MaxValY - MinValY) /
 			                _windows[(int) TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("grid").Height;
 			yScale += 0.000001;
 			int xOrigin =
@@ -583,18 +575,18 @@ namespace TrackOptimizer.GUI
 
 				_canvas.DrawLine(Colors.Red,
 								 1,
-								 xOrigin + (int)((i - YmaxVal) / xScale),
-								 yOrigin + (int)((MinValY - d1) / yScale),
-								 xOrigin + (int)((i + 1 - YmaxVal) / xScale),
-								 yOrigin + (int)((MinValY - d2) / yScale)
+								 xOrigin + (int)((i - MinValX) / xScale),
+								 yOrigin + (int)((MaxValY - d1) / yScale),
+								 xOrigin + (int)((i + 1 - MinValX) / xScale),
+								 yOrigin + (int)((MaxValY - d2) / yScale)
 					);
 			}
 
 			((TextBlock) _windows[(int) TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("unitY")).Text = "P[kW]";
 			((TextBlock) _windows[(int) TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("unitX")).Text = "t[s]";
-			((TextBlock) _windows[(int) TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("minValY")).Text = ((int)MaxValY).ToString();
+			((TextBlock) _windows[(int) TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("minValY")).Text = ((int)MinValY).ToString();
 			((TextBlock) _windows[(int) TrackOptimizer.GUI.Windows.GRAPH_WINDOW].GetChildByName("maxValY")).Text =
-				((int)MinValY).ToString();
+				((int)MaxValY).ToString();
 
 			_canvas.Render();
 			_windows[(int) TrackOptimizer.GUI.Windows.GRAPH_WINDOW].Invalidate();
