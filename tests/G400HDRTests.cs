@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>G400HDR's jobs, called as the Gadgeteer host calls them.</summary>
+    /// <summary>G400HDR, called as the Gadgeteer host calls it.</summary>
     public class G400HDRTests
     {
         [Fact]

@@ -12,8 +12,8 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The program's jobs, driven as Program and DisplayGUI join them.</summary>
-    public class JobTests
+    /// <summary>The program, driven as Program and DisplayGUI join it.</summary>
+    public class ProgramTests
     {
         static void Press(int pin)
         {
